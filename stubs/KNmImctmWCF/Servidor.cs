@@ -10,7 +10,7 @@ using KNmImctmBD.ServiceReference;
 
 namespace KNmImctmWCF
 {
-    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession)]
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession, IncludeExceptionDetailInFaults = true)]
     public class Servidor : IKNmImctmWCF
     {
         private static readonly Dictionary<string, object> paquetes = new Dictionary<string, object>();
@@ -20,6 +20,7 @@ namespace KNmImctmWCF
         {
             ServiceHost host = new ServiceHost(typeof(Servidor));
             host.AddServiceEndpoint(typeof(IKNmImctmWCF), new NetTcpBinding(SecurityMode.None), "net.tcp://localhost:" + args[0] + "/KNmImctmWCF");
+            host.Description.Behaviors.Add(new System.ServiceModel.Description.ServiceThrottlingBehavior { MaxConcurrentSessions = 1000 });
             host.Open();
             Console.WriteLine("KNmImctmWCF escuchando en el puerto " + args[0]);
             Thread.Sleep(Timeout.Infinite);
