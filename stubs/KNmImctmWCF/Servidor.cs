@@ -19,7 +19,7 @@ namespace KNmImctmWCF
         public static void Main(string[] args)
         {
             ServiceHost host = new ServiceHost(typeof(Servidor));
-            host.AddServiceEndpoint(typeof(IKNmImctmWCF), new NetTcpBinding(SecurityMode.None), "net.tcp://localhost:" + args[0] + "/KNmImctmWCF");
+            host.AddServiceEndpoint(typeof(IKNmImctmWCF), new NetTcpBinding(SecurityMode.Transport), "net.tcp://localhost:" + args[0] + "/KNmImctmWCF");
             host.Description.Behaviors.Add(new System.ServiceModel.Description.ServiceThrottlingBehavior { MaxConcurrentSessions = 1000 });
             host.Open();
             Console.WriteLine("KNmImctmWCF escuchando en el puerto " + args[0]);

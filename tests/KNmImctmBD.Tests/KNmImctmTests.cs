@@ -44,6 +44,8 @@ namespace KNmImctmBD.Tests
             Assert.Equal(new object[] { "ana" }, datos);
             Assert.Equal(1, cliente.ProgramLogin(new object[] { "" }, out datos, out error));
             Assert.Equal("Usuario no válido", error);
+            servidor.Reiniciar();
+            Assert.Equal(1, cliente.ProgramLogin(new object[] { "ana" }, out datos, out error));
         }
 
         [Fact]
