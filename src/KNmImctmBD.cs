@@ -9,7 +9,7 @@ namespace KNmImctmBD
     [Guid("BDD464DC-DE07-4396-8F52-14747ACE810A")]
     public interface IKNmImctm
     {
-	void Set_Appserver(string valueA, string valueB);
+	void Set_Appserver(string pStServidor, string pStServicio);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();
@@ -31,8 +31,8 @@ namespace KNmImctmBD
         private object g_data_in = null;
         private object g_data_out = null;
         private string g_Txterror = null;
-        private string g_valueA = null;
-        private string g_valueB = null;
+        private string g_servidor = null;
+        private string g_servicio = null;
         private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
         public KNmImctm()
@@ -41,18 +41,18 @@ namespace KNmImctmBD
 
         private void InicializaServer()
         {
-            this.Set_Appserver(this.g_valueA, this.g_valueB);
+            this.Set_Appserver(this.g_servidor, this.g_servicio);
             if (this.ProgramLogin(this.g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw new COMException(g_Txterror);
             }
         }
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string pStServidor, string pStServicio)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
-            ServiceWrapper<ServiceReference.IKNmImctmWCF> serviceWrapper = new ServiceWrapper<ServiceReference.IKNmImctmWCF>(valueA, valueB);
+            g_servidor = pStServidor;
+            g_servicio = pStServicio;
+            ServiceWrapper<ServiceReference.IKNmImctmWCF> serviceWrapper = new ServiceWrapper<ServiceReference.IKNmImctmWCF>(pStServidor, pStServicio);
             com = serviceWrapper.Channel;
         }
 
