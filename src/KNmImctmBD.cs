@@ -468,8 +468,7 @@ namespace KNmImctmBD
             {
                 Object[] arreglo = (object[])pDataIN;
 
-                int iRetorno = com.GenerarRMT(arreglo);
-                return iRetorno;
+                return com.GenerarRMT(arreglo);
             }
             catch (FaultException ex)
             {
